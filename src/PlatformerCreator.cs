@@ -83,8 +83,7 @@ public class PlatformerCreator : MonoBehaviour
     /// </summary>
     void DestroySelf()
     {
-        Vector3 pos = transform.position;
-        Vector3 viewportPoint = Camera.main.WorldToViewportPoint(pos);
+        Vector3 viewportPoint = Camera.main.WorldToViewportPoint(transform.position);
 
         if (viewportPoint.y < -0.1f)
         {
@@ -129,8 +128,7 @@ public class PlatformerCreator : MonoBehaviour
     {
         if (PlatformerGenerator.Instance.level > 2)
         {
-            float value = Random.value;
-            if (value < GameManager.Instance.coinFrequency)
+            if (Random.value < GameManager.Instance.coinFrequency)
             {
                 // The coin's x stays one ground width inside each edge. When size is under 2 *
                 // widthGround the range is inverted and Unity returns a value between the bounds
