@@ -212,18 +212,18 @@ public class PlatformerCreator : MonoBehaviour
         {
             // Leftover width per side after the tiled columns, e.g. size 10, sizeX 2, count 4
             // gives (10 - 8) / 2 = 1 unit, filled by one stretched tile on each end.
-            float size = (this.size - count * sizeX) / 2;
+            float fillerWidth = (size - count * sizeX) / 2;
             // Moves from the last full tile's centre to the centre of the partial tile: half a
             // tile plus half the leftover width.
-            dir = new Vector3(sizeX / 2 + size / 2, 0, 0);
+            dir = new Vector3(sizeX / 2 + fillerWidth / 2, 0, 0);
             pos -= dir;
             pos2 += dir;
             var plat3 = Instantiate(background, pos, Quaternion.identity);
             plat3.transform.parent = transform;
-            plat3.transform.localScale = new Vector3(size / sizeX, 1, 1);
+            plat3.transform.localScale = new Vector3(fillerWidth / sizeX, 1, 1);
             var plat4 = Instantiate(background, pos2, Quaternion.identity);
             plat4.transform.parent = transform;
-            plat4.transform.localScale = new Vector3(size / sizeX, 1, 1);
+            plat4.transform.localScale = new Vector3(fillerWidth / sizeX, 1, 1);
         }
     }
 
